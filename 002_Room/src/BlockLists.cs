@@ -6,6 +6,8 @@ namespace Room
         //Константы класса
         private const int cbl = 50;  // Кол-во банов
         public const int BlockFieldCount = 5; // Кол-во парметров
+        public const int IPs = 0;   // Блок лист IP-адресов (tp = 0)
+        public const int Names = 1; // Блок лист имён (tp = 1)
 
         // Таблица забаненных IP-адрессов
         public static string[,] blockIPs = new string[cbl, BlockFieldCount];

@@ -566,7 +566,7 @@ namespace Room
                     }
 
                     String resModul = b.ToString();
-                    string cResModul = resModul.Replace("\r\n", " ");
+                    string cResModul = resModul.Replace(Environment.NewLine, " ");
                     string[] ns = cResModul.Split(' ');
 
                     if (ns[0] == "127.0.0.1" && ns[1] == "")
