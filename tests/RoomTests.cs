@@ -80,7 +80,7 @@ namespace Tests
             Assert.Contains("[sDelSes] Session deleted.", o);
             Assert.Contains("[sDelSes] Session not find in the Table. Not deleted.", o);
             Assert.Contains("[clientversion]\n[fedcba9876543210] [10.0.0.6] [host6] [1.1] \n[server]<<", o);
-            Assert.Contains("[clientversion]\n[server]<<exit", o.Replace("        [", "exit["));
+            Assert.Contains("[clientversion]\n[server]<<        [Завершить", o);
         }
 
         [Fact]
@@ -93,11 +93,17 @@ namespace Tests
         }
 
         [Fact]
-        public void PingAndLvs()
+        public void PingSaysTheHostAnswered()
         {
-            string o = Run.Room("ping 127.0.0.1", "ping", "lvs", "exit", "y");
+            string o = Run.Room("ping 127.0.0.1", "ping", "exit", "y");
             Assert.Contains("[ping] Пакеты успешно отправлены на хост \"127.0.0.1\".", o);
             Assert.Contains("[HandlePingCommand] У этой команды может быть только один параметр.", o);
+        }
+
+        [Fact]
+        public void LvsListsThisMachinesAddresses()
+        {
+            string o = Run.Room("lvs", "exit", "y");
             Assert.Contains("Поиск ЛВС...\nНайден: ", o);
             Assert.Contains("Всего: ", o);
         }
