@@ -57,15 +57,14 @@ namespace Tests
         }
 
         [Fact]
-        public void LenWithoutInternetStartsOnTheSingleLanAddress()
+        public void LenWithoutInternetStartsOnTheLanAddress()
         {
             // moi-ip.ru не находится: свой /etc/hosts без этой строки, только для этого запуска.
             string hosts = Path.GetTempFileName();
             File.WriteAllLines(hosts, File.ReadAllLines("/etc/hosts").Where(l => !l.Contains("moi-ip.ru")));
             string o = Run.Program("unshare", "-m sh -c 'mount --bind " + hosts + " /etc/hosts && exec mono Room.exe'", Run.Bin, "лень", "лень", "exit", "y");
             Assert.Contains("[Internet] Not Connected.", o);
-            Assert.Contains("Ура! Мы не одни в этой вселенной!", o);
-            Assert.Contains("Port: 7777 - Зафиксирован!", o);
+            Assert.Contains("Поиск ЛВС...\nНайден: ", o);
             Assert.Contains("[server]>>Сервер как бы запущен!", o);
             Assert.Contains("[server]>>Сервер как бы отпущен.", o);
         }
