@@ -18,8 +18,8 @@ namespace Tests
             Assert.Contains("[bAddBan] User \"bob\" baned.", o);
             Assert.Contains("[10.0.0.1] [admin] [", o);
             Assert.Contains("[bob] [admin] [", o);
-            Assert.Equal(1, o.Split(new[] { "[10.0.0.1] [admin]" }, StringSplitOptions.None).Length - 1);
-            Assert.Equal(1, o.Split(new[] { "[bob] [admin]" }, StringSplitOptions.None).Length - 1);
+            Assert.EndsWith("[reason]\ncom<[bSetNullTable] All elements in BlockIPs set Null.\ncom<[bSetNullTable] All elements in BlockNames set Null.\n"
+                + "com<Забаненные IP-адресса:\n[ip-adress] [banby] [baned] [unbaned] [reason]\ncom<Забаненные пользователи:\n[name] [banby] [baned] [unbaned] [reason]\ncom<", o);
         }
 
         [Fact]
