@@ -18,7 +18,7 @@ namespace Tests
             Assert.Contains("[bAddBan] User \"bob\" baned.", o);
             Assert.Contains("[10.0.0.1] [admin] [", o);
             Assert.Contains("[bob] [admin] [", o);
-            Assert.EndsWith("[reason]\ncom<[bSetNullTable] All elements in BlockIPs set Null.\ncom<[bSetNullTable] All elements in BlockNames set Null.\n"
+            Assert.EndsWith("[rude] \ncom<[bSetNullTable] All elements in BlockIPs set Null.\ncom<[bSetNullTable] All elements in BlockNames set Null.\n"
                 + "com<Забаненные IP-адресса:\n[ip-adress] [banby] [baned] [unbaned] [reason]\ncom<Забаненные пользователи:\n[name] [banby] [baned] [unbaned] [reason]\ncom<", o);
         }
 
