@@ -11,6 +11,7 @@ namespace Tests
         [Fact]
         public void BanListsAreClearedFilledAndPrinted()
         {
+            Assert.Contains("[bAddBan] IP \"10.0.0.9\" baned.", Run.Addclass(dir, "bip 10.0.0.9 admin 2 spam"));
             string o = Run.Addclass(dir, "cip", "cname", "bip 10.0.0.1 admin 2 spam", "bname bob admin 2 rude", "wip", "wname", "cip", "cname", "wip", "wname");
             Assert.Contains("[bSetNullTable] All elements in BlockIPs set Null.", o);
             Assert.Contains("[bSetNullTable] All elements in BlockNames set Null.", o);
@@ -26,12 +27,15 @@ namespace Tests
         public void BadBanCommandsAreRefused()
         {
             string o = Run.Addclass(dir, "cip", "cname", "bip 10.0.0.1 admin 2 spam", "bip 10.0.0.1 admin 2 spam", "bip 10.0.0.2 admin x spam",
-                "bip 10.0.0.3 admin 2 too much spam", "bname bob", "bname bob admin 2 rude", "bname bob admin 2 rude", "wip");
+                "bip 10.0.0.3 admin 2 too much spam", "bname bob", "bname bob admin 2 rude", "bname bob admin 2 rude", "bip 10.0.0.4 admin 99999999999 spam",
+                "bname al admin 100000000 rude", "wip");
             Assert.Contains("[bAddBan] The address is already blocked.", o);
             Assert.Contains("[bAddBan] FormatException. Not baned.", o);
             Assert.Contains("command bip error", o);
             Assert.Contains("command bname error", o);
             Assert.Contains("[bAddBan] The name is already blocked.", o);
+            Assert.Contains("[bAddBan] OverflowException. Not baned.", o);
+            Assert.Contains("[bAddBan] ArgumentOutOfRangeException. Not baned.", o);
             Assert.DoesNotContain("[10.0.0.2]", o);
             Assert.DoesNotContain("[10.0.0.3]", o);
         }

@@ -32,11 +32,12 @@ namespace Tests
         [Fact]
         public void ServerStartChecksAddressAndPortThenStops()
         {
-            string o = Run.Room("server start 127.0.0.1 80", "server start 127.0.0.1 8080", "server start 127.0.0.1 70000", "server start nohost 7777",
-                "server start 127.0.0.1 7777", "server start 127.0.0.1 7777", "server stop", "n", "server stop", "y", "server stop", "exit", "y");
+            string o = Run.Room("server start 127.0.0.1 80", "server start 127.0.0.1 8080", "server start 127.0.0.1 70000", "server start 127.0.0.1 99999999999",
+                "server start nohost 7777", "server start 127.0.0.1 7777", "server start 127.0.0.1 7777", "server stop", "n", "server stop", "y", "server stop", "exit", "y");
             Assert.Contains("Порт \"80\" запрещен.", o);
             Assert.Contains("Порт \"8080\" запрещен.", o);
             Assert.Contains("Порт \"70000\" запрещен.", o);
+            Assert.Contains("Порт \"99999999999\" запрещен.", o);
             Assert.Contains("Параметр <host name> имеет не верный формат.", o);
             Assert.Contains("[server]>>Сервер как бы запущен!", o);
             Assert.Contains("Сервер уже запущен.", o);
@@ -67,6 +68,12 @@ namespace Tests
             Assert.Contains("Поиск ЛВС...\nНайден: ", o);
             Assert.Contains("[server]>>Сервер как бы запущен!", o);
             Assert.Contains("[server]>>Сервер как бы отпущен.", o);
+
+            // Несколько адресов в ЛВС: сервер не запускается, сказано почему.
+            o = Run.Program("unshare", "-mn sh -c 'mount --bind " + hosts + " /etc/hosts && ip link set lo up && ip addr add 10.9.9.9/24 dev lo"
+                + " && ip addr add 10.9.9.10/24 dev lo && exec mono Room.exe'", Run.Bin, "лень", "exit", "y");
+            Assert.Contains("Найден: 10.9.9.10\n[server]>>Хостов в ЛВС несколько (", o);
+            Assert.DoesNotContain("Сервер как бы запущен!", o);
         }
 
         [Fact]
@@ -110,10 +117,11 @@ namespace Tests
         [Fact]
         public void BanListsAreFilledShownAndCleared()
         {
-            string o = Run.Room("ban ip a", "not-an-ip", "10.1.2.3", "admin", "x", "2", "spam", "ban name a", "bob", "admin", "2", "rude",
-                "ban ip", "ban ip s 10.1.2.3", "ban ip d 10.1.2.3", "ban ip s 10.1.2.3", "ban name s bob", "exit", "y");
+            string o = Run.Room("ban ip a", "not-an-ip", "10.1.2.3", "admin", "x", "99999999999", "2", "spam", "ban name a", "bob", "admin", "2", "rude",
+                "ban name a", "al", "admin", "100000000", "rude", "ban ip", "ban ip s 10.1.2.3", "ban ip d 10.1.2.3", "ban ip s 10.1.2.3", "ban name s bob", "exit", "y");
             Assert.Contains("[bAddBan] IP \"10.1.2.3\" baned.", o);
             Assert.Contains("[bAddBan] User \"bob\" baned.", o);
+            Assert.Contains("[bAddBan] ArgumentOutOfRangeException. Not baned.", o);
             Assert.Contains("[unbaned] [reason]\n[10.1.2.3] [admin] [", o);
             Assert.Contains("[bUnBan] The address \"10.1.2.3\" unblocked.", o);
             Assert.Contains("Значение \"10.1.2.3\" не найдено в блок листе (ip).", o);

@@ -11,8 +11,8 @@ class BlockLists
         // ip-size : 50 ; line-size : 5
  private const int cbl = 50; // Kol-vo ban list
 	/// <summary>
-	/// Rows start as null until bSetNullTable runs, so lookups and saves treat them as occupied
-	/// rather than free.
+	/// Rows start as null; Main runs bSetNullTable on both tables before the first command, so they
+	/// start free.
 	/// </summary>
 	public static string[,] blockIPs = new string[50,5];
 	/*
@@ -254,7 +254,7 @@ class BlockLists
                 by1 = bb;
                 DateTime dt = DateTime.Now;
                 by2 = dt.ToString();
-                // A non-numeric hours argument throws FormatException before any column is
+                // A non-numeric, too large or out-of-range hours argument throws before any column is
                 // written, so the row stays free. For example, "3" at 10:00 gives an end time of
                 // 13:00.
                 dt = dt.AddHours(System.Convert.ToInt32(ch));
@@ -275,6 +275,8 @@ class BlockLists
             Console.WriteLine("[bAddBan] FormatException. Not baned.");
             return false;
             }
+            catch(System.OverflowException) { Console.WriteLine("[bAddBan] OverflowException. Not baned."); return false; }
+            catch(System.ArgumentOutOfRangeException) { Console.WriteLine("[bAddBan] ArgumentOutOfRangeException. Not baned."); return false; }
           }
         case 1:
           if(bIsRangeMas(1) == -1){ Console.WriteLine("[bAddBan] In BlockList Name not null rows. Not Baned"); return false;}
@@ -312,6 +314,8 @@ class BlockLists
             Console.WriteLine("[bAddBan] FormatException. Not baned.");
             return false;
             }
+            catch(System.OverflowException) { Console.WriteLine("[bAddBan] OverflowException. Not baned."); return false; }
+            catch(System.ArgumentOutOfRangeException) { Console.WriteLine("[bAddBan] ArgumentOutOfRangeException. Not baned."); return false; }
           }
       default:
         return false;

@@ -6,12 +6,15 @@ class Program
 {
  public static void Main(string[] args)
  {
-   // The loop never exits; each pass reads one command line and dispatches it.
+   // The loop runs until the end of input; each pass reads one command line and dispatches it.
    string ss="";
+   BlockLists.bSetNullTable(0);
+   BlockLists.bSetNullTable(1);
    while (true)
    {
      Console.Write("com<");
      ss = Console.ReadLine();
+     if (ss == null) break;
      if (ss == "cip") // ClearBlockIP
      {
        BlockLists.bSetNullTable(0);

@@ -36,8 +36,9 @@ namespace Room
                             int compare = DateTime.Compare(now,chek);
                             if(compare != -1)
                             { 
-                                if (RemoveBan(0, blockIPs[k, 0])) { icbal++; }
-                                ConsoleHandle.write(3, "[bAutoUnBan] Auto unblock for \"" + blockIPs[k, 0] + "\".");
+                                string ip = blockIPs[k, 0];
+                                if (RemoveBan(0, ip)) { icbal++; }
+                                ConsoleHandle.write(3, "[bAutoUnBan] Auto unblock for \"" + ip + "\".");
                             }
                         }
                     }
@@ -200,6 +201,7 @@ namespace Room
                         else { ConsoleHandle.write(3, "[bAddBan] The address is already blocked."); return false; }
                     }
                     catch (FormatException) { ConsoleHandle.write(1, "[bAddBan] FormatException. Not baned."); return false; }
+                    catch (ArgumentOutOfRangeException) { ConsoleHandle.write(1, "[bAddBan] ArgumentOutOfRangeException. Not baned."); return false; }
 
                 case 1:
                     if (bIsRangeMas(1) == -1) { ConsoleHandle.write(3, "[bAddBan] In BlockList Name not null rows. Not Baned"); return false; }
@@ -230,6 +232,7 @@ namespace Room
                         else { ConsoleHandle.write(3, "[bAddBan] The name is already blocked."); return false; }
                     }
                     catch (FormatException) { ConsoleHandle.write(1, "[bAddBan] FormatException. Not baned."); return false; }
+                    catch (ArgumentOutOfRangeException) { ConsoleHandle.write(1, "[bAddBan] ArgumentOutOfRangeException. Not baned."); return false; }
 
                 default: return false;
             }

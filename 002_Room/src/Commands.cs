@@ -491,10 +491,9 @@ namespace Room
                 else
                 {
                     bool qa = true;
-                    if (com.Length == 3)
+                    if (com.Length == 3 && com[2] == "NQ")
                     {
-                        if (com[2] == "NQ")
-                            qa = false;
+                        qa = false;
                         write(4, "Сервер как бы отпущен.");
                         Core.started = false;
                     }
@@ -594,6 +593,8 @@ namespace Room
                             string[] com2 = new string[4] { "server", "start", ip, port };
                             HandleServerCommand(com2);
                         }
+                        else
+                            write(1, "Хостов в ЛВС несколько (" + find + "), не знаю, какой выбрать. Запустите сервер сами: server start <host name> <port>.");
                 }
             }
         }

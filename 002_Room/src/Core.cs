@@ -142,6 +142,7 @@ namespace Room
                         res[3] = take;
                     }
                 }
+                sr.Close();
             }
             catch (WebException)
             {
@@ -182,6 +183,11 @@ namespace Room
                 write(1, "Во время проверки порта возникла ошибка (FormatException).");
                 return false;
             }
+            catch (OverflowException)
+            {
+                write(1, "Во время проверки порта возникла ошибка (OverflowException).");
+                return false;
+            }
             }
         
         public static bool isInt(string kint)
@@ -192,6 +198,10 @@ namespace Room
                 return true;
             }
             catch (FormatException)
+            {
+                return false;
+            }
+            catch (OverflowException)
             {
                 return false;
             }

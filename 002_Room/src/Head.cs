@@ -20,6 +20,7 @@ namespace Room
             while (echo)
             {
                 LastCommand = ReadInput();
+                if (LastCommand == null) break;
                 Commands.RunCommand(LastCommand);
             }
             Console.ForegroundColor = ConsoleColor.DarkCyan;
