@@ -1,5 +1,5 @@
 /*
- * Stand-in for Windows' kernel32, for Room (002_Room) under Mono on Linux.
+ * Stand-in for Windows' kernel32, for Room under Mono on Linux.
  * Not Windows' library: it holds only GetPrivateProfileString, the one function of kernel32
  * that Room reaches (Config.GetConfig, DllImport "kernel32"). Built by Room.csproj into
  * libkernel32.so beside Room.exe, where Mono's DllImport finds it.
