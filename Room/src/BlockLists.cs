@@ -102,7 +102,7 @@ namespace Room
                     ConsoleHandle.write(0, "Забаненные IP-адресса:" + "\n" + "[ip-adress] [banby] [baned] [unbaned] [reason]");
                     for (int k = 0; k < cbl; k++)
                     {
-                        for (int j = 0; j < 5; j++)
+                        for (int j = 0; j < BlockFieldCount; j++)
                         {
                             if (blockIPs[k, 0] != "(none)")
                             {
@@ -119,7 +119,7 @@ namespace Room
                 case 1: ConsoleHandle.write(0, "Забаненные пользователи:" + "\n" + "[name] [banby] [baned] [unbaned] [reason]");
                     for (int k = 0; k < cbl; k++)
                     {
-                        for (int j = 0; j < 5; j++)
+                        for (int j = 0; j < BlockFieldCount; j++)
                         {
                             if (blockNames[k, 0] != "(none)")
                             {

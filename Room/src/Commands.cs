@@ -222,14 +222,14 @@ namespace Room
                             int num2;
                             switch(num)
                             {
-                                case 0: 
+                                case BlockLists.IPs:
                                     num2 = BlockLists.bBaned(BlockLists.IPs, com[3]);
 
                                     if (num2 != -1)
                                     {
                                         write(0, "\n[ip-adress] [banby] [baned] [unbaned] [reason]");
 
-                                        for (int i = 0; i < 5; i++)
+                                        for (int i = 0; i < BlockLists.BlockFieldCount; i++)
                                             Console.Write("[" + BlockLists.blockIPs[num2, i] + "] ");
                                             
                                         Console.WriteLine();
@@ -238,14 +238,14 @@ namespace Room
                                         write(1, "Значение \"" + com[3] + "\" не найдено в блок листе (ip).");
 
                                     break;
-                                case 1:
+                                case BlockLists.Names:
                                     num2 = BlockLists.bBaned(BlockLists.Names, com[3]);
 
                                     if (num2 != -1)
                                     {
                                         write(0, "\n[NickName] [banby] [baned] [unbaned] [reason]");
 
-                                        for (int i = 0; i < 5; i++)
+                                        for (int i = 0; i < BlockLists.BlockFieldCount; i++)
                                             Console.Write("[" + BlockLists.blockNames[num2, i] + "] ");
                                         
                                         Console.WriteLine();
@@ -428,8 +428,8 @@ namespace Room
                     write(1, "[HandleHelpCommand] Команда '" + com[1] + "' не существует.");
                 else
                 {
-                    string[] cs = new string[9];
-                    for (i = 0; i < CommandCount; i++)
+                    string[] cs = new string[ColumnCount];
+                    for (i = 0; i < ColumnCount; i++)
                         cs[i] = coms[cnum, i];
 
                     Console.ForegroundColor = ConsoleColor.Cyan;

@@ -14,7 +14,7 @@ class BlockLists
 	/// Rows start as null; Main runs bSetNullTable on both tables before the first command, so they
 	/// start free.
 	/// </summary>
-	public static string[,] blockIPs = new string[50,5];
+	public static string[,] blockIPs = new string[cbl,ccbl];
 	/*
 	blockIP[i,0] - ip - address
 	blockIP[i,1] - banned by
@@ -22,7 +22,7 @@ class BlockLists
 	blockIP[i,3] - time - timeban + timeunban
 	blockIP[i,4] - reason
 	*/
-	public static string[,] blockNames = new string[50,5];
+	public static string[,] blockNames = new string[cbl,ccbl];
   private const int ccbl = 5; // Kol-vo str in ban list
 	/*
 	blockName[i,0] - user - nick
@@ -168,9 +168,9 @@ class BlockLists
     {
     case 0:
       Console.WriteLine("Забаненные IP-адресса:\n[ip-adress] [banby] [baned] [unbaned] [reason]");
-      for(int i=0;i < 50;i++)
+      for(int i=0;i < cbl;i++)
       {
-        for(int j=0;j<5;j++)
+        for(int j=0;j<ccbl;j++)
         {
           // A free row prints nothing, and the break skips its remaining columns.
           if(blockIPs[i,0] != "(none)")
@@ -183,9 +183,9 @@ class BlockLists
 
     case 1:
       Console.WriteLine("Забаненные пользователи:\n[name] [banby] [baned] [unbaned] [reason]");
-      for(int i=0;i < 50;i++)
+      for(int i=0;i < cbl;i++)
       {
-        for(int j=0;j<5;j++)
+        for(int j=0;j<ccbl;j++)
         {
           if(blockNames[i,0] != "(none)")
             Console.Write("["+blockNames[i,j]+"] ");
