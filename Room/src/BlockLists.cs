@@ -31,8 +31,7 @@ namespace Room
                         if(blockIPs[k,2] != blockIPs[k, 3])
                         {
                             DateTime now = DateTime.Now;
-                            DateTime chek = new DateTime();
-                            chek = DateTime.Parse(blockIPs[k, 3]);
+                            DateTime chek = DateTime.Parse(blockIPs[k, 3]);
                             int compare = DateTime.Compare(now,chek);
                             if(compare != -1)
                             { 
@@ -49,8 +48,7 @@ namespace Room
                         if (blockNames[k, 2] != blockNames[k, 3])
                         {
                             DateTime now = DateTime.Now;
-                            DateTime chek = new DateTime();
-                            chek = DateTime.Parse(blockNames[k, 3]);
+                            DateTime chek = DateTime.Parse(blockNames[k, 3]);
                             int compare = DateTime.Compare(now, chek);
                             if(compare != -1)
                             {
@@ -180,7 +178,6 @@ namespace Room
 
                             //Подготовка:
                             iz = bIsRangeMas(0);
-                            f_ip = ""; f_bb = ""; f_ban = ""; f_nBan = ""; f_rea = "";
                             f_ip = ip;
                             f_bb = bb;
                             date = DateTime.Now;
@@ -211,7 +208,6 @@ namespace Room
                         {
                             //Подготовка:
                             iz = bIsRangeMas(1);
-                            f_ip = ""; f_bb = ""; f_ban = ""; f_nBan = ""; f_rea = "";
                             f_ip = ip;
                             f_bb = bb;
                             date = DateTime.Now;

@@ -102,11 +102,9 @@ namespace Room
 
             int find = 0;
 
-            StringBuilder b = new StringBuilder();
             IPAddress[] AddressList = Dns.GetHostByName(Dns.GetHostName()).AddressList;
             foreach (IPAddress localAddr in AddressList)
             {
-                b.AppendLine(localAddr.ToString());
                 Console.WriteLine("Найден: " + localAddr.ToString());
                 find++;
             }

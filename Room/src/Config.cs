@@ -32,7 +32,7 @@ namespace Room
         public static string GetConfig(string section, string key) // Read .ini file.
         {
             StringBuilder value = new StringBuilder(255);
-            int i = GetPrivateProfileString(section, key, "", value, 255, path);
+            GetPrivateProfileString(section, key, "", value, 255, path);
 
             return value.ToString();
             //section - группа.

@@ -73,7 +73,7 @@ namespace Room
 
                 write(3, "[ResvData ICMP] " + res);
 
-                result = reply.Status == IPStatus.Success ? true : false;
+                result = reply.Status == IPStatus.Success;
             }
             catch (SocketException)
             {
@@ -167,7 +167,7 @@ namespace Room
                 int num = -1;
                 
                 for (int i = 0; i < notPort.Length; ++i)
-                if ((uint)notPort[i] == port)
+                if (notPort[i] == port)
                     num = i;
 
                 if (port > 0xFFFF)
