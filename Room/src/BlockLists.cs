@@ -22,7 +22,7 @@ namespace Room
                     */
         public static void bAutoUnBan(int tp)
         {
-            int icbal = 0;
+            int unblocked = 0;
             switch (tp) //Отменить бан с данным флагом (tp):
             {
                 case 0:
@@ -36,12 +36,12 @@ namespace Room
                             if(compare != -1)
                             { 
                                 string ip = blockIPs[k, 0];
-                                if (RemoveBan(0, ip)) { icbal++; }
+                                if (RemoveBan(0, ip)) { unblocked++; }
                                 ConsoleHandle.write(3, "[bAutoUnBan] Auto unblock for \"" + ip + "\".");
                             }
                         }
                     }
-                    ConsoleHandle.write(3, "[bAutoUnBan] Automatically unblocked " + icbal + " addresses.");
+                    ConsoleHandle.write(3, "[bAutoUnBan] Automatically unblocked " + unblocked + " addresses.");
                     break;
                 case 1: for (int k = 0; k < cbl; k++)
                     {
@@ -53,12 +53,12 @@ namespace Room
                             if(compare != -1)
                             {
                                 string name = blockNames[k, 0];
-                                if (RemoveBan(1, name)) { icbal++; }
+                                if (RemoveBan(1, name)) { unblocked++; }
                                 ConsoleHandle.write(3, "[bAutoUnBan] Auto unblock for \"" + name + "\".");
                             }
                         }
                     }
-                    ConsoleHandle.write(3, "[bAutoUnBan] Automatically unblocked " + icbal + " names.");
+                    ConsoleHandle.write(3, "[bAutoUnBan] Automatically unblocked " + unblocked + " names.");
                     break;
             }
         }

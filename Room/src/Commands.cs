@@ -118,11 +118,11 @@ namespace Room
                 return;
             }
 
-            int num = -1;
+            int tp = -1;
 
-            if (com[1] == "ip") num = BlockLists.IPs;
+            if (com[1] == "ip") tp = BlockLists.IPs;
             else
-                if (com[1] == "name") num = BlockLists.Names;
+                if (com[1] == "name") tp = BlockLists.Names;
             else
             {
                 write(1, "Указан не существующий блок лист.");
@@ -131,76 +131,76 @@ namespace Room
 
             if (com.Length == 2)
             {
-                if(num != -1)
-                    BlockLists.bWriteTable(num);
+                if(tp != -1)
+                    BlockLists.bWriteTable(tp);
             }
             else
             {
                 if (com[2] == "a")
                 {
-                    string[] com3 = new string[4];
-                    int xxx = 0; string ok = "";
-                    while (xxx != 4)
+                    string[] fields = new string[4];
+                    int step = 0; string ok = "";
+                    while (step != 4)
                     {
-                        if (xxx == 0)
+                        if (step == 0)
                         {
-                            if (num == BlockLists.IPs)
+                            if (tp == BlockLists.IPs)
                             {
                                 write(2, "IP-adress:");
                                 ok = Console.ReadLine();
 
                                 if (Core.isHost(ok))
                                 {
-                                    com3[0] = ok;
-                                    xxx++;
+                                    fields[0] = ok;
+                                    step++;
                                 }
                             }
                             else
-                                if (num == BlockLists.Names)
+                                if (tp == BlockLists.Names)
                                 {
                                     write(2, "NickName:");
                                     ok = Console.ReadLine();
                                     if (ok.Length != 0)
                                     {
-                                        com3[0] = ok;
-                                        xxx++;
+                                        fields[0] = ok;
+                                        step++;
                                     }
                                 }
                         }
-                        if (xxx == 1)
+                        if (step == 1)
                         {
                             write(2, "Baned by:");
                             ok = Console.ReadLine();
                             if (ok.Length != 0)
-                                if (ok != com3[0])
+                                if (ok != fields[0])
                                 {
-                                    com3[1] = ok;
-                                    xxx++;
+                                    fields[1] = ok;
+                                    step++;
                                 }
                         }
-                        if (xxx == 2)
+                        if (step == 2)
                         {
                             write(2, "Ban time(in hour):");
                             ok = Console.ReadLine();
                             if (Core.isInt(ok))
                             {
-                                com3[2] = ok;
-                                xxx++;
+                                fields[2] = ok;
+                                step++;
                             }
                         }
-                        if (xxx == 3)
+                        if (step == 3)
                         {
                             write(2, "Reason:");
                             ok = Console.ReadLine();
                             if (ok.Length != 0)
                             {
-                                com3[3] = ok;
-                                xxx++;
+                                fields[3] = ok;
+                                step++;
                             }
                         }
                     }
 
-                    BlockLists.bAddBan(num, com3[0], com3[1], com3[2], com3[3]);
+                    BlockLists.bAddBan(tp, fields[0], fields[1], fields[2], fields[3]);
                 }
                 else
                     if (com[2] == "d")
@@ -208,7 +208,7 @@ namespace Room
                         if (com.Length == 3)
                             write(1, "Не указан параметр <value>.");
                         else
-                            BlockLists.RemoveBan(num, com[3]);
+                            BlockLists.RemoveBan(tp, com[3]);
                     }
                     else
                     if (com[2] == "s")
@@ -217,18 +217,18 @@ namespace Room
                             write(1, "Не указан параметр <value>.");
                         else
                         {
-                            int num2;
-                            switch(num)
+                            int row;
+                            switch(tp)
                             {
                                 case BlockLists.IPs:
-                                    num2 = BlockLists.bBaned(BlockLists.IPs, com[3]);
+                                    row = BlockLists.bBaned(BlockLists.IPs, com[3]);
 
-                                    if (num2 != -1)
+                                    if (row != -1)
                                     {
                                         write(0, "\n[ip-adress] [banby] [baned] [unbaned] [reason]");
 
                                         for (int i = 0; i < BlockLists.BlockFieldCount; i++)
-                                            Console.Write("[" + BlockLists.blockIPs[num2, i] + "] ");
+                                            Console.Write("[" + BlockLists.blockIPs[row, i] + "] ");
                                             
                                         Console.WriteLine();
                                     }
@@ -237,14 +237,14 @@ namespace Room
 
                                     break;
                                 case BlockLists.Names:
-                                    num2 = BlockLists.bBaned(BlockLists.Names, com[3]);
+                                    row = BlockLists.bBaned(BlockLists.Names, com[3]);
 
-                                    if (num2 != -1)
+                                    if (row != -1)
                                     {
                                         write(0, "\n[NickName] [banby] [baned] [unbaned] [reason]");
 
                                         for (int i = 0; i < BlockLists.BlockFieldCount; i++)
-                                            Console.Write("[" + BlockLists.blockNames[num2, i] + "] ");
+                                            Console.Write("[" + BlockLists.blockNames[row, i] + "] ");
                                         
                                         Console.WriteLine();
                                     }

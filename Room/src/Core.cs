@@ -164,16 +164,16 @@ namespace Room
             try
             {
                 uint port = (uint)Convert.ToInt32(p);
-                int num = -1;
+                int notIndex = -1;
                 
                 for (int i = 0; i < notPort.Length; ++i)
                 if (notPort[i] == port)
-                    num = i;
+                    notIndex = i;
 
                 if (port > 0xFFFF)
                 return false;
 
-                if (num != -1)
+                if (notIndex != -1)
                 return false;
 
                 return true;
